@@ -47,7 +47,7 @@ namespace CalreTix
 
             // Secondary
             configSecondaryDamage = base.Config.Bind<float>("2 - Secondary", "Secondary Attack Damage Scale", 1f, "Default value is 1. 0.5 would be half damage, 2 would be double damage.");
-            configSecondaryDebuff = base.Config.Bind<Int32>("2 - Secondary", "Secondary Attack Debuff Type", -1, "0=None, 1=Cripple, 2=Tar, 3=Reaver Nullify, 4=Rex Weaken, 5=Shock, 6=Expose, -1=Default");
+            configSecondaryDebuff = base.Config.Bind<Int32>("2 - Secondary", "Secondary Attack Debuff Type", -1, "0=None, 1=Lunar Detonate, 2=Bleed, 3=Frost, 4=Mineral, 5=Blight, 6=Cripple, -1=Default");
 
             // Special
             configSpecialDamage = base.Config.Bind<float>("4 - Special", "Special Attack Damage Scale", 1f, "Default value is 1. 0.5 would be half damage, 2 would be double damage.");
