@@ -74,14 +74,14 @@ namespace CalreTix.Example
             Enemy("Far Lemurian", new Vector3(3f, 4f, 35f));
             InputBankTest input = player.GetComponent<InputBankTest>();
 
-            Play("\nPrimary, charge, key held", skillLocator.primary, 0, player, step => input.skill1.down = true);
-            Play("Primary, charge, key let go early", skillLocator.primary, 0, player, step => input.skill1.down = step < 10);
-            Play("Primary, mobile, standing", skillLocator.primary, 1, player, step => { });
-            Play("Primary, mobile, sprinting", skillLocator.primary, 1, player, step => player.GetComponent<CharacterBody>().isSprinting = true);
-            Play("Secondary", skillLocator.secondary, 0, player, step => { });
-            Play("Utility, moving right", skillLocator.utility, 0, player, step => input.moveVector = Vector3.right);
-            Play("Utility, no direction held", skillLocator.utility, 0, player, step => input.moveVector = Vector3.zero);
-            Play("Special", skillLocator.special, 0, player, step => { });
+            Play("\nPrimary, charge, key held", skills => skills.primary, 0, player, step => input.skill1.down = true);
+            Play("Primary, charge, key let go early", skills => skills.primary, 0, player, step => input.skill1.down = step < 10);
+            Play("Primary, mobile, standing", skills => skills.primary, 1, player, step => { });
+            Play("Primary, mobile, sprinting", skills => skills.primary, 1, player, step => player.GetComponent<CharacterBody>().isSprinting = true);
+            Play("Secondary", skills => skills.secondary, 0, player, step => { });
+            Play("Utility, moving right", skills => skills.utility, 0, player, step => input.moveVector = Vector3.right);
+            Play("Utility, no direction held", skills => skills.utility, 0, player, step => input.moveVector = Vector3.zero);
+            Play("Special", skills => skills.special, 0, player, step => { });
         }
 
         private static void Enemy(string name, Vector3 position)
@@ -93,10 +93,9 @@ namespace CalreTix.Example
         }
 
         //Presses the slot's key on the spawned body, steps the scene until its Weapon machine is back to its main state, and prints what the game was handed
-        private static void Play(string title, GenericSkill prefabSkill, int variant, GameObject player, Action<int> eachStep)
+        private static void Play(string title, Func<SkillLocator, GenericSkill> slot, int variant, GameObject player, Action<int> eachStep)
         {
-            GenericSkill[] skills = player.GetComponents<GenericSkill>();
-            GenericSkill skill = skills[Array.IndexOf(prefabSkill.gameObject.GetComponents<GenericSkill>(), prefabSkill)];
+            GenericSkill skill = slot(player.GetComponent<SkillLocator>());
             skill.variantIndex = variant;
             int projectiles = ProjectileManager.instance.fired.Count, blasts = BlastAttack.fired.Count, effects = EffectManager.spawned.Count;
             Vector3 start = player.transform.position;

@@ -52,7 +52,7 @@ namespace CalreTix.Tests
 
         private GameObject Projectile(string name) => ContentAddition.projectilePrefabs.Single(prefab => prefab.name == name);
 
-        // Spawns the survivor at the origin facing +z, with a far and a near enemy ahead, all but the far one within the shards' cone
+        // Spawns the survivor at the origin facing +z, with a far and a near enemy ahead, both within the shards' cone
         private void Spawn()
         {
             player = UnityEngine.Object.Instantiate(ContentAddition.survivorDefs.Single().bodyPrefab, Vector3.zero, Quaternion.identity);
