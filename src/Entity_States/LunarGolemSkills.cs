@@ -34,16 +34,16 @@ namespace CalreTix.Modules
 			private int muzzleIndex = 0;
 			private bool hasFired = false;
 			
-			private GameObject myPrefab0;
-			private GameObject myPrefab1;
+			private GameObject myCannon;
+			private GameObject myShard;
 
 			public override void OnEnter()
 			{
 				base.OnEnter();
 				this.duration = this.totalDuration / this.attackSpeedStat;
 				this.chargeDuration = this.duration * 0.4f;
-				myPrefab0 = Assets.lunarGolemCannonProjectile;
-				myPrefab1 = Assets.lunarGolemShardProjectile;
+				myCannon = Assets.lunarGolemCannonProjectile;
+				myShard = Assets.lunarGolemShardProjectile;
 
 				if (base.characterBody.isSprinting)
 				{
@@ -55,19 +55,19 @@ namespace CalreTix.Modules
 
 					base.PlayCrossfade("Gesture, Additive", "ChargeTwinShot", "TwinShot.playbackRate", this.chargeDuration, 0.1f);
 					Util.PlayAttackSpeedSound(ChargeTwinShot.chargeSoundString, base.gameObject, 1.4f * this.attackSpeedStat);
-					ChildLocator component3 = base.GetModelTransform().GetComponent<ChildLocator>();
-					Transform transform3 = component3.FindChild("MuzzleLT");
-					Transform transform4 = component3.FindChild("MuzzleRT");
-					Transform transform5 = component3.FindChild("MuzzleLB");
-					Transform transform6 = component3.FindChild("MuzzleRB");
-					this.chargeEffectLT = UnityEngine.Object.Instantiate<GameObject>(ChargeTwinShot.effectPrefab, transform3.position, transform3.rotation);
-					this.chargeEffectRT = UnityEngine.Object.Instantiate<GameObject>(ChargeTwinShot.effectPrefab, transform4.position, transform4.rotation);
-					this.chargeEffectLB = UnityEngine.Object.Instantiate<GameObject>(ChargeTwinShot.effectPrefab, transform5.position, transform5.rotation);
-					this.chargeEffectRB = UnityEngine.Object.Instantiate<GameObject>(ChargeTwinShot.effectPrefab, transform6.position, transform6.rotation);
-					this.chargeEffectLT.transform.parent = transform3;
-					this.chargeEffectRT.transform.parent = transform4;
-					this.chargeEffectLB.transform.parent = transform5;
-					this.chargeEffectRB.transform.parent = transform6;
+					ChildLocator childLocator = base.GetModelTransform().GetComponent<ChildLocator>();
+					Transform muzzleLT = childLocator.FindChild("MuzzleLT");
+					Transform muzzleRT = childLocator.FindChild("MuzzleRT");
+					Transform muzzleLB = childLocator.FindChild("MuzzleLB");
+					Transform muzzleRB = childLocator.FindChild("MuzzleRB");
+					this.chargeEffectLT = UnityEngine.Object.Instantiate<GameObject>(ChargeTwinShot.effectPrefab, muzzleLT.position, muzzleLT.rotation);
+					this.chargeEffectRT = UnityEngine.Object.Instantiate<GameObject>(ChargeTwinShot.effectPrefab, muzzleRT.position, muzzleRT.rotation);
+					this.chargeEffectLB = UnityEngine.Object.Instantiate<GameObject>(ChargeTwinShot.effectPrefab, muzzleLB.position, muzzleLB.rotation);
+					this.chargeEffectRB = UnityEngine.Object.Instantiate<GameObject>(ChargeTwinShot.effectPrefab, muzzleRB.position, muzzleRB.rotation);
+					this.chargeEffectLT.transform.parent = muzzleLT;
+					this.chargeEffectRT.transform.parent = muzzleRT;
+					this.chargeEffectLB.transform.parent = muzzleLB;
+					this.chargeEffectRB.transform.parent = muzzleRB;
 					this.chargeEffectLT.GetComponent<ScaleParticleSystemDuration>().newDuration = this.chargeDuration;
 					this.chargeEffectRT.GetComponent<ScaleParticleSystemDuration>().newDuration = this.chargeDuration;
 					this.chargeEffectLB.GetComponent<ScaleParticleSystemDuration>().newDuration = this.chargeDuration;
@@ -89,15 +89,15 @@ namespace CalreTix.Modules
 						if (base.isAuthority)
 						{
 							Ray aimRay = base.GetAimRay();
-							ChildLocator component = base.modelLocator.modelTransform.GetComponent<ChildLocator>();
-							int childIndex = component.FindChildIndex(FireTwinShots.leftMuzzleTop);
-							int childIndex2 = component.FindChildIndex(FireTwinShots.rightMuzzleTop);
-							int childIndex3 = component.FindChildIndex(FireTwinShots.leftMuzzleBot);
-							int childIndex4 = component.FindChildIndex(FireTwinShots.rightMuzzleBot);
-							Transform transform = component.FindChild(childIndex);
-							Transform transform2 = component.FindChild(childIndex2);
-							Transform transform3 = component.FindChild(childIndex3);
-							Transform transform4 = component.FindChild(childIndex4);
+							ChildLocator childLocator = base.modelLocator.modelTransform.GetComponent<ChildLocator>();
+							int childIndexLT = childLocator.FindChildIndex(FireTwinShots.leftMuzzleTop);
+							int childIndexRT = childLocator.FindChildIndex(FireTwinShots.rightMuzzleTop);
+							int childIndexLB = childLocator.FindChildIndex(FireTwinShots.leftMuzzleBot);
+							int childIndexRB = childLocator.FindChildIndex(FireTwinShots.rightMuzzleBot);
+							Transform muzzleLT = childLocator.FindChild(childIndexLT);
+							Transform muzzleRT = childLocator.FindChild(childIndexRT);
+							Transform muzzleLB = childLocator.FindChild(childIndexLB);
+							Transform muzzleRB = childLocator.FindChild(childIndexRB);
 							FireProjectileInfo fireProjectileInfo = new FireProjectileInfo
 							{
 								position = base.characterBody.corePosition,
@@ -111,22 +111,22 @@ namespace CalreTix.Modules
 								useFuseOverride = false,
 								useSpeedOverride = false,
 								target = null,
-								projectilePrefab = myPrefab0
+								projectilePrefab = myCannon
 							};
-							FireProjectileInfo fireProjectileInfo2 = fireProjectileInfo;
-							FireProjectileInfo fireProjectileInfo3 = fireProjectileInfo;
-							FireProjectileInfo fireProjectileInfo4 = fireProjectileInfo;
-							FireProjectileInfo fireProjectileInfo5 = fireProjectileInfo;
-							fireProjectileInfo2.position = transform.position;
-							fireProjectileInfo3.position = transform2.position;
-							fireProjectileInfo4.position = transform3.position;
-							fireProjectileInfo5.position = transform4.position;
-							fireProjectileInfo3.rotation = Util.QuaternionSafeLookRotation(aimRay.direction, Vector3.down);
-							fireProjectileInfo5.rotation = Util.QuaternionSafeLookRotation(aimRay.direction, Vector3.down);
-							ProjectileManager.instance.FireProjectile(fireProjectileInfo2);
-							ProjectileManager.instance.FireProjectile(fireProjectileInfo3);
-							ProjectileManager.instance.FireProjectile(fireProjectileInfo4);
-							ProjectileManager.instance.FireProjectile(fireProjectileInfo5);
+							FireProjectileInfo fireProjectileInfoLT = fireProjectileInfo;
+							FireProjectileInfo fireProjectileInfoRT = fireProjectileInfo;
+							FireProjectileInfo fireProjectileInfoLB = fireProjectileInfo;
+							FireProjectileInfo fireProjectileInfoRB = fireProjectileInfo;
+							fireProjectileInfoLT.position = muzzleLT.position;
+							fireProjectileInfoRT.position = muzzleRT.position;
+							fireProjectileInfoLB.position = muzzleLB.position;
+							fireProjectileInfoRB.position = muzzleRB.position;
+							fireProjectileInfoRT.rotation = Util.QuaternionSafeLookRotation(aimRay.direction, Vector3.down);
+							fireProjectileInfoRB.rotation = Util.QuaternionSafeLookRotation(aimRay.direction, Vector3.down);
+							ProjectileManager.instance.FireProjectile(fireProjectileInfoLT);
+							ProjectileManager.instance.FireProjectile(fireProjectileInfoRT);
+							ProjectileManager.instance.FireProjectile(fireProjectileInfoLB);
+							ProjectileManager.instance.FireProjectile(fireProjectileInfoRB);
 							float recoilAmplitude = 1f;
 							base.AddRecoil(-0.4f * recoilAmplitude, -0.8f * recoilAmplitude, -0.3f * recoilAmplitude, 0.3f * recoilAmplitude);
 						}
@@ -163,7 +163,7 @@ namespace CalreTix.Modules
 
 							// auto aim
 							foundTarget = false;
-							Quaternion rotation2 = Quaternion.LookRotation(aimRay.direction);
+							Quaternion rotation = Quaternion.LookRotation(aimRay.direction);
 							BullseyeSearch bullseyeSearch = new BullseyeSearch();
 							bullseyeSearch.searchOrigin = aimRay.origin;
 							bullseyeSearch.searchDirection = aimRay.direction;
@@ -182,36 +182,36 @@ namespace CalreTix.Modules
 							{
 								if (target)
 								{
-									rotation2 = Util.QuaternionSafeLookRotation(target.transform.position - aimRay.origin);
+									rotation = Util.QuaternionSafeLookRotation(target.transform.position - aimRay.origin);
 								}
 							}
 							aimRay.direction = Util.ApplySpread(aimRay.direction, 0f, maxSpread, 4f, 4f, 0f, 0f);
 
-							FireProjectileInfo fireProjectileInfo2 = new FireProjectileInfo();
+							FireProjectileInfo fireProjectileInfo = new FireProjectileInfo();
 
-							ChildLocator component = base.GetModelTransform().GetComponent<ChildLocator>();
-							Transform transform = component.FindChild("MuzzleLT");
-							Transform transform2 = component.FindChild("MuzzleRT");
-							Transform transform3 = component.FindChild("MuzzleLB");
-							Transform transform4 = component.FindChild("MuzzleRB");
+							ChildLocator childLocator = base.GetModelTransform().GetComponent<ChildLocator>();
+							Transform muzzleLT = childLocator.FindChild("MuzzleLT");
+							Transform muzzleRT = childLocator.FindChild("MuzzleRT");
+							Transform muzzleLB = childLocator.FindChild("MuzzleLB");
+							Transform muzzleRB = childLocator.FindChild("MuzzleRB");
 							if (muzzleIndex == 0)
                             {
-								fireProjectileInfo2.position = transform.position;
+								fireProjectileInfo.position = muzzleLT.position;
 								EffectManager.SimpleMuzzleFlash(FireLunarShards.muzzleFlashEffectPrefab, base.gameObject, "MuzzleLT", true);
 							}
 							if (muzzleIndex == 1)
                             {
-								fireProjectileInfo2.position = transform2.position;
+								fireProjectileInfo.position = muzzleRT.position;
 								EffectManager.SimpleMuzzleFlash(FireLunarShards.muzzleFlashEffectPrefab, base.gameObject, "MuzzleRT", true);
 							}
 							if (muzzleIndex == 2)
 							{
-								fireProjectileInfo2.position = transform3.position;
+								fireProjectileInfo.position = muzzleLB.position;
 								EffectManager.SimpleMuzzleFlash(FireLunarShards.muzzleFlashEffectPrefab, base.gameObject, "MuzzleLB", true);
 							}
 							if (muzzleIndex == 3)
 							{
-								fireProjectileInfo2.position = transform4.position;
+								fireProjectileInfo.position = muzzleRB.position;
 								EffectManager.SimpleMuzzleFlash(FireLunarShards.muzzleFlashEffectPrefab, base.gameObject, "MuzzleRB", true);
 							}
 							muzzleIndex++;
@@ -219,25 +219,25 @@ namespace CalreTix.Modules
                             {
 								muzzleIndex = 0;
                             }
-							fireProjectileInfo2.rotation = rotation2;
-							fireProjectileInfo2.crit = base.characterBody.RollCrit();
-							fireProjectileInfo2.damage = base.characterBody.damage * lightDamage;
-							fireProjectileInfo2.damageColorIndex = DamageColorIndex.Default;
-							fireProjectileInfo2.owner = base.gameObject;
-							fireProjectileInfo2.procChainMask = default(ProcChainMask);
-							fireProjectileInfo2.force = 0f;
-							fireProjectileInfo2.useFuseOverride = false;
-							fireProjectileInfo2.useSpeedOverride = false;
-							fireProjectileInfo2.target = null;
+							fireProjectileInfo.rotation = rotation;
+							fireProjectileInfo.crit = base.characterBody.RollCrit();
+							fireProjectileInfo.damage = base.characterBody.damage * lightDamage;
+							fireProjectileInfo.damageColorIndex = DamageColorIndex.Default;
+							fireProjectileInfo.owner = base.gameObject;
+							fireProjectileInfo.procChainMask = default(ProcChainMask);
+							fireProjectileInfo.force = 0f;
+							fireProjectileInfo.useFuseOverride = false;
+							fireProjectileInfo.useSpeedOverride = false;
+							fireProjectileInfo.target = null;
 							if(foundTarget)
                             {
 								if (target)
 								{
-									fireProjectileInfo2.target = target.gameObject;
+									fireProjectileInfo.target = target.gameObject;
 								}
 							}
-							fireProjectileInfo2.projectilePrefab = myPrefab1;
-							ProjectileManager.instance.FireProjectile(fireProjectileInfo2);
+							fireProjectileInfo.projectilePrefab = myShard;
+							ProjectileManager.instance.FireProjectile(fireProjectileInfo);
 						}
 
 						Util.PlaySound(FireLunarShards.fireSound, base.gameObject);
@@ -294,31 +294,31 @@ namespace CalreTix.Modules
 			private int muzzleIndex = 0;
 			private bool hasFired = false;
 
-			private GameObject myPrefab0;
-			private GameObject myPrefab1;
+			private GameObject myCannon;
+			private GameObject myShard;
 
 			public override void OnEnter()
 			{
 				base.OnEnter();
 				this.duration = this.totalDuration / this.attackSpeedStat;
 				this.chargeDuration = this.duration * 0.4f;
-				myPrefab0 = Assets.lunarGolemCannonProjectile;
-				myPrefab1 = Assets.lunarGolemShardProjectile;
+				myCannon = Assets.lunarGolemCannonProjectile;
+				myShard = Assets.lunarGolemShardProjectile;
 
 				Util.PlayAttackSpeedSound(ChargeTwinShot.chargeSoundString, base.gameObject, 1.4f * this.attackSpeedStat);
-				ChildLocator component3 = base.GetModelTransform().GetComponent<ChildLocator>();
-				Transform transform3 = component3.FindChild("MuzzleLT");
-				Transform transform4 = component3.FindChild("MuzzleRT");
-				Transform transform5 = component3.FindChild("MuzzleLB");
-				Transform transform6 = component3.FindChild("MuzzleRB");
-				this.chargeEffectLT = UnityEngine.Object.Instantiate<GameObject>(ChargeTwinShot.effectPrefab, transform3.position, transform3.rotation);
-				this.chargeEffectRT = UnityEngine.Object.Instantiate<GameObject>(ChargeTwinShot.effectPrefab, transform4.position, transform4.rotation);
-				this.chargeEffectLB = UnityEngine.Object.Instantiate<GameObject>(ChargeTwinShot.effectPrefab, transform5.position, transform5.rotation);
-				this.chargeEffectRB = UnityEngine.Object.Instantiate<GameObject>(ChargeTwinShot.effectPrefab, transform6.position, transform6.rotation);
-				this.chargeEffectLT.transform.parent = transform3;
-				this.chargeEffectRT.transform.parent = transform4;
-				this.chargeEffectLB.transform.parent = transform5;
-				this.chargeEffectRB.transform.parent = transform6;
+				ChildLocator childLocator = base.GetModelTransform().GetComponent<ChildLocator>();
+				Transform muzzleLT = childLocator.FindChild("MuzzleLT");
+				Transform muzzleRT = childLocator.FindChild("MuzzleRT");
+				Transform muzzleLB = childLocator.FindChild("MuzzleLB");
+				Transform muzzleRB = childLocator.FindChild("MuzzleRB");
+				this.chargeEffectLT = UnityEngine.Object.Instantiate<GameObject>(ChargeTwinShot.effectPrefab, muzzleLT.position, muzzleLT.rotation);
+				this.chargeEffectRT = UnityEngine.Object.Instantiate<GameObject>(ChargeTwinShot.effectPrefab, muzzleRT.position, muzzleRT.rotation);
+				this.chargeEffectLB = UnityEngine.Object.Instantiate<GameObject>(ChargeTwinShot.effectPrefab, muzzleLB.position, muzzleLB.rotation);
+				this.chargeEffectRB = UnityEngine.Object.Instantiate<GameObject>(ChargeTwinShot.effectPrefab, muzzleRB.position, muzzleRB.rotation);
+				this.chargeEffectLT.transform.parent = muzzleLT;
+				this.chargeEffectRT.transform.parent = muzzleRT;
+				this.chargeEffectLB.transform.parent = muzzleLB;
+				this.chargeEffectRB.transform.parent = muzzleRB;
 				this.chargeEffectLT.GetComponent<ScaleParticleSystemDuration>().newDuration = this.chargeDuration;
 				this.chargeEffectRT.GetComponent<ScaleParticleSystemDuration>().newDuration = this.chargeDuration;
 				this.chargeEffectLB.GetComponent<ScaleParticleSystemDuration>().newDuration = this.chargeDuration;
@@ -352,15 +352,15 @@ namespace CalreTix.Modules
 						if (base.isAuthority)
 						{
 							Ray aimRay = base.GetAimRay();
-							ChildLocator component = base.modelLocator.modelTransform.GetComponent<ChildLocator>();
-							int childIndex = component.FindChildIndex(FireTwinShots.leftMuzzleTop);
-							int childIndex2 = component.FindChildIndex(FireTwinShots.rightMuzzleTop);
-							int childIndex3 = component.FindChildIndex(FireTwinShots.leftMuzzleBot);
-							int childIndex4 = component.FindChildIndex(FireTwinShots.rightMuzzleBot);
-							Transform transform = component.FindChild(childIndex);
-							Transform transform2 = component.FindChild(childIndex2);
-							Transform transform3 = component.FindChild(childIndex3);
-							Transform transform4 = component.FindChild(childIndex4);
+							ChildLocator childLocator = base.modelLocator.modelTransform.GetComponent<ChildLocator>();
+							int childIndexLT = childLocator.FindChildIndex(FireTwinShots.leftMuzzleTop);
+							int childIndexRT = childLocator.FindChildIndex(FireTwinShots.rightMuzzleTop);
+							int childIndexLB = childLocator.FindChildIndex(FireTwinShots.leftMuzzleBot);
+							int childIndexRB = childLocator.FindChildIndex(FireTwinShots.rightMuzzleBot);
+							Transform muzzleLT = childLocator.FindChild(childIndexLT);
+							Transform muzzleRT = childLocator.FindChild(childIndexRT);
+							Transform muzzleLB = childLocator.FindChild(childIndexLB);
+							Transform muzzleRB = childLocator.FindChild(childIndexRB);
 							FireProjectileInfo fireProjectileInfo = new FireProjectileInfo
 							{
 								position = base.characterBody.corePosition,
@@ -374,22 +374,22 @@ namespace CalreTix.Modules
 								useFuseOverride = false,
 								useSpeedOverride = false,
 								target = null,
-								projectilePrefab = myPrefab0
+								projectilePrefab = myCannon
 							};
-							FireProjectileInfo fireProjectileInfo2 = fireProjectileInfo;
-							FireProjectileInfo fireProjectileInfo3 = fireProjectileInfo;
-							FireProjectileInfo fireProjectileInfo4 = fireProjectileInfo;
-							FireProjectileInfo fireProjectileInfo5 = fireProjectileInfo;
-							fireProjectileInfo2.position = transform.position;
-							fireProjectileInfo3.position = transform2.position;
-							fireProjectileInfo4.position = transform3.position;
-							fireProjectileInfo5.position = transform4.position;
-							fireProjectileInfo3.rotation = Util.QuaternionSafeLookRotation(aimRay.direction, Vector3.down);
-							fireProjectileInfo5.rotation = Util.QuaternionSafeLookRotation(aimRay.direction, Vector3.down);
-							ProjectileManager.instance.FireProjectile(fireProjectileInfo2);
-							ProjectileManager.instance.FireProjectile(fireProjectileInfo3);
-							ProjectileManager.instance.FireProjectile(fireProjectileInfo4);
-							ProjectileManager.instance.FireProjectile(fireProjectileInfo5);
+							FireProjectileInfo fireProjectileInfoLT = fireProjectileInfo;
+							FireProjectileInfo fireProjectileInfoRT = fireProjectileInfo;
+							FireProjectileInfo fireProjectileInfoLB = fireProjectileInfo;
+							FireProjectileInfo fireProjectileInfoRB = fireProjectileInfo;
+							fireProjectileInfoLT.position = muzzleLT.position;
+							fireProjectileInfoRT.position = muzzleRT.position;
+							fireProjectileInfoLB.position = muzzleLB.position;
+							fireProjectileInfoRB.position = muzzleRB.position;
+							fireProjectileInfoRT.rotation = Util.QuaternionSafeLookRotation(aimRay.direction, Vector3.down);
+							fireProjectileInfoRB.rotation = Util.QuaternionSafeLookRotation(aimRay.direction, Vector3.down);
+							ProjectileManager.instance.FireProjectile(fireProjectileInfoLT);
+							ProjectileManager.instance.FireProjectile(fireProjectileInfoRT);
+							ProjectileManager.instance.FireProjectile(fireProjectileInfoLB);
+							ProjectileManager.instance.FireProjectile(fireProjectileInfoRB);
 							float recoilAmplitude = 1f;
 							base.AddRecoil(-0.4f * recoilAmplitude, -0.8f * recoilAmplitude, -0.3f * recoilAmplitude, 0.3f * recoilAmplitude);
 						}
@@ -426,7 +426,7 @@ namespace CalreTix.Modules
 
 							// auto aim
 							foundTarget = false;
-							Quaternion rotation2 = Quaternion.LookRotation(aimRay.direction);
+							Quaternion rotation = Quaternion.LookRotation(aimRay.direction);
 							BullseyeSearch bullseyeSearch = new BullseyeSearch();
 							bullseyeSearch.searchOrigin = aimRay.origin;
 							bullseyeSearch.searchDirection = aimRay.direction;
@@ -445,36 +445,36 @@ namespace CalreTix.Modules
 							{
 								if (target)
 								{
-									rotation2 = Util.QuaternionSafeLookRotation(target.transform.position - aimRay.origin);
+									rotation = Util.QuaternionSafeLookRotation(target.transform.position - aimRay.origin);
 								}
 							}
 							aimRay.direction = Util.ApplySpread(aimRay.direction, 0f, maxSpread, 4f, 4f, 0f, 0f);
 
-							FireProjectileInfo fireProjectileInfo2 = new FireProjectileInfo();
+							FireProjectileInfo fireProjectileInfo = new FireProjectileInfo();
 
-							ChildLocator component = base.GetModelTransform().GetComponent<ChildLocator>();
-							Transform transform = component.FindChild("MuzzleLT");
-							Transform transform2 = component.FindChild("MuzzleRT");
-							Transform transform3 = component.FindChild("MuzzleLB");
-							Transform transform4 = component.FindChild("MuzzleRB");
+							ChildLocator childLocator = base.GetModelTransform().GetComponent<ChildLocator>();
+							Transform muzzleLT = childLocator.FindChild("MuzzleLT");
+							Transform muzzleRT = childLocator.FindChild("MuzzleRT");
+							Transform muzzleLB = childLocator.FindChild("MuzzleLB");
+							Transform muzzleRB = childLocator.FindChild("MuzzleRB");
 							if (muzzleIndex == 0)
 							{
-								fireProjectileInfo2.position = transform.position;
+								fireProjectileInfo.position = muzzleLT.position;
 								EffectManager.SimpleMuzzleFlash(FireLunarShards.muzzleFlashEffectPrefab, base.gameObject, "MuzzleLT", true);
 							}
 							if (muzzleIndex == 1)
 							{
-								fireProjectileInfo2.position = transform2.position;
+								fireProjectileInfo.position = muzzleRT.position;
 								EffectManager.SimpleMuzzleFlash(FireLunarShards.muzzleFlashEffectPrefab, base.gameObject, "MuzzleRT", true);
 							}
 							if (muzzleIndex == 2)
 							{
-								fireProjectileInfo2.position = transform3.position;
+								fireProjectileInfo.position = muzzleLB.position;
 								EffectManager.SimpleMuzzleFlash(FireLunarShards.muzzleFlashEffectPrefab, base.gameObject, "MuzzleLB", true);
 							}
 							if (muzzleIndex == 3)
 							{
-								fireProjectileInfo2.position = transform4.position;
+								fireProjectileInfo.position = muzzleRB.position;
 								EffectManager.SimpleMuzzleFlash(FireLunarShards.muzzleFlashEffectPrefab, base.gameObject, "MuzzleRB", true);
 							}
 							muzzleIndex++;
@@ -482,25 +482,25 @@ namespace CalreTix.Modules
 							{
 								muzzleIndex = 0;
 							}
-							fireProjectileInfo2.rotation = rotation2;
-							fireProjectileInfo2.crit = base.characterBody.RollCrit();
-							fireProjectileInfo2.damage = base.characterBody.damage * lightDamage;
-							fireProjectileInfo2.damageColorIndex = DamageColorIndex.Default;
-							fireProjectileInfo2.owner = base.gameObject;
-							fireProjectileInfo2.procChainMask = default(ProcChainMask);
-							fireProjectileInfo2.force = 0f;
-							fireProjectileInfo2.useFuseOverride = false;
-							fireProjectileInfo2.useSpeedOverride = false;
-							fireProjectileInfo2.target = null;
+							fireProjectileInfo.rotation = rotation;
+							fireProjectileInfo.crit = base.characterBody.RollCrit();
+							fireProjectileInfo.damage = base.characterBody.damage * lightDamage;
+							fireProjectileInfo.damageColorIndex = DamageColorIndex.Default;
+							fireProjectileInfo.owner = base.gameObject;
+							fireProjectileInfo.procChainMask = default(ProcChainMask);
+							fireProjectileInfo.force = 0f;
+							fireProjectileInfo.useFuseOverride = false;
+							fireProjectileInfo.useSpeedOverride = false;
+							fireProjectileInfo.target = null;
 							if (foundTarget)
 							{
 								if (target)
 								{
-									fireProjectileInfo2.target = target.gameObject;
+									fireProjectileInfo.target = target.gameObject;
 								}
 							}
-							fireProjectileInfo2.projectilePrefab = myPrefab1;
-							ProjectileManager.instance.FireProjectile(fireProjectileInfo2);
+							fireProjectileInfo.projectilePrefab = myShard;
+							ProjectileManager.instance.FireProjectile(fireProjectileInfo);
 						}
 
 						Util.PlaySound(FireLunarShards.fireSound, base.gameObject);
@@ -757,7 +757,7 @@ namespace CalreTix.Modules
 			private bool hasFiredLB = false;
 			private bool hasFiredRB = false;
 			private GameObject myProjectile;
-			private GameObject myProjectile2;
+			private GameObject myExplosion;
 			private GameObject chargeEffectLT;
 			private GameObject chargeEffectRT;
 			private GameObject chargeEffectLB;
@@ -794,23 +794,23 @@ namespace CalreTix.Modules
 				base.characterMotor.gravityParameters = characterGravityParameters;
 
 				myProjectile = Assets.lunarGolemSpecialProjectile;
-				myProjectile2 = Assets.lunarGolemSpecialExplosion;
+				myExplosion = Assets.lunarGolemSpecialExplosion;
 
 				Util.PlaySound(base.sfxLocator.barkSound, base.gameObject);
 				Util.PlayAttackSpeedSound(EntityStates.LunarWisp.SeekingBomb.spinUpSoundString, base.gameObject, 1.0f * this.attackSpeedStat);
-				ChildLocator component3 = base.GetModelTransform().GetComponent<ChildLocator>();
-				Transform transform3 = component3.FindChild("MuzzleLT");
-				Transform transform4 = component3.FindChild("MuzzleRT");
-				Transform transform5 = component3.FindChild("MuzzleLB");
-				Transform transform6 = component3.FindChild("MuzzleRB");
-				this.chargeEffectLT = UnityEngine.Object.Instantiate<GameObject>(EntityStates.LunarWisp.SeekingBomb.chargingEffectPrefab, transform3.position, Quaternion.LookRotation(UnityEngine.Random.insideUnitSphere.normalized));
-				this.chargeEffectRT = UnityEngine.Object.Instantiate<GameObject>(EntityStates.LunarWisp.SeekingBomb.chargingEffectPrefab, transform4.position, Quaternion.LookRotation(UnityEngine.Random.insideUnitSphere.normalized));
-				this.chargeEffectLB = UnityEngine.Object.Instantiate<GameObject>(EntityStates.LunarWisp.SeekingBomb.chargingEffectPrefab, transform5.position, Quaternion.LookRotation(UnityEngine.Random.insideUnitSphere.normalized));
-				this.chargeEffectRB = UnityEngine.Object.Instantiate<GameObject>(EntityStates.LunarWisp.SeekingBomb.chargingEffectPrefab, transform6.position, Quaternion.LookRotation(UnityEngine.Random.insideUnitSphere.normalized));
-				this.chargeEffectLT.transform.parent = transform3;
-				this.chargeEffectRT.transform.parent = transform4;
-				this.chargeEffectLB.transform.parent = transform5;
-				this.chargeEffectRB.transform.parent = transform6;
+				ChildLocator childLocator = base.GetModelTransform().GetComponent<ChildLocator>();
+				Transform muzzleLT = childLocator.FindChild("MuzzleLT");
+				Transform muzzleRT = childLocator.FindChild("MuzzleRT");
+				Transform muzzleLB = childLocator.FindChild("MuzzleLB");
+				Transform muzzleRB = childLocator.FindChild("MuzzleRB");
+				this.chargeEffectLT = UnityEngine.Object.Instantiate<GameObject>(EntityStates.LunarWisp.SeekingBomb.chargingEffectPrefab, muzzleLT.position, Quaternion.LookRotation(UnityEngine.Random.insideUnitSphere.normalized));
+				this.chargeEffectRT = UnityEngine.Object.Instantiate<GameObject>(EntityStates.LunarWisp.SeekingBomb.chargingEffectPrefab, muzzleRT.position, Quaternion.LookRotation(UnityEngine.Random.insideUnitSphere.normalized));
+				this.chargeEffectLB = UnityEngine.Object.Instantiate<GameObject>(EntityStates.LunarWisp.SeekingBomb.chargingEffectPrefab, muzzleLB.position, Quaternion.LookRotation(UnityEngine.Random.insideUnitSphere.normalized));
+				this.chargeEffectRB = UnityEngine.Object.Instantiate<GameObject>(EntityStates.LunarWisp.SeekingBomb.chargingEffectPrefab, muzzleRB.position, Quaternion.LookRotation(UnityEngine.Random.insideUnitSphere.normalized));
+				this.chargeEffectLT.transform.parent = muzzleLT;
+				this.chargeEffectRT.transform.parent = muzzleRT;
+				this.chargeEffectLB.transform.parent = muzzleLB;
+				this.chargeEffectRB.transform.parent = muzzleRB;
 				this.chargeEffectLT.GetComponent<ScaleParticleSystemDuration>().newDuration = this.startDuration + this.chargeDurationLT;
 				this.chargeEffectRT.GetComponent<ScaleParticleSystemDuration>().newDuration = this.startDuration + this.chargeDurationRT;
 				this.chargeEffectLB.GetComponent<ScaleParticleSystemDuration>().newDuration = this.startDuration + this.chargeDurationLB;
@@ -834,8 +834,8 @@ namespace CalreTix.Modules
 					Util.PlayAttackSpeedSound(EntityStates.LunarWisp.SeekingBomb.spinDownSoundString, base.gameObject, 1.0f * this.attackSpeedStat);
 					Util.PlayAttackSpeedSound(EntityStates.LunarWisp.SeekingBomb.fireBombSoundString, base.gameObject, 1.0f * this.attackSpeedStat);
 
-					ChildLocator component3 = base.GetModelTransform().GetComponent<ChildLocator>();
-					Transform muzzleLT = component3.FindChild("MuzzleLT");
+					ChildLocator childLocator = base.GetModelTransform().GetComponent<ChildLocator>();
+					Transform muzzleLT = childLocator.FindChild("MuzzleLT");
 					bool crit = base.RollCrit();
 					if (base.isAuthority)
 					{
@@ -853,8 +853,8 @@ namespace CalreTix.Modules
 					}
 					Util.PlayAttackSpeedSound(EntityStates.LunarWisp.SeekingBomb.spinDownSoundString, base.gameObject, 1.0f * this.attackSpeedStat);
 					Util.PlayAttackSpeedSound(EntityStates.LunarWisp.SeekingBomb.fireBombSoundString, base.gameObject, 1.0f * this.attackSpeedStat);
-					ChildLocator component3 = base.GetModelTransform().GetComponent<ChildLocator>();
-					Transform muzzleRT = component3.FindChild("MuzzleRT");
+					ChildLocator childLocator = base.GetModelTransform().GetComponent<ChildLocator>();
+					Transform muzzleRT = childLocator.FindChild("MuzzleRT");
 					bool crit = base.RollCrit();
 					if (base.isAuthority)
 					{
@@ -872,8 +872,8 @@ namespace CalreTix.Modules
 					}
 					Util.PlayAttackSpeedSound(EntityStates.LunarWisp.SeekingBomb.spinDownSoundString, base.gameObject, 1.0f * this.attackSpeedStat);
 					Util.PlayAttackSpeedSound(EntityStates.LunarWisp.SeekingBomb.fireBombSoundString, base.gameObject, 1.0f * this.attackSpeedStat);
-					ChildLocator component3 = base.GetModelTransform().GetComponent<ChildLocator>();
-					Transform muzzleLB = component3.FindChild("MuzzleLB");
+					ChildLocator childLocator = base.GetModelTransform().GetComponent<ChildLocator>();
+					Transform muzzleLB = childLocator.FindChild("MuzzleLB");
 					bool crit = base.RollCrit();
 					if (base.isAuthority)
 					{
@@ -891,8 +891,8 @@ namespace CalreTix.Modules
                     }
 					Util.PlayAttackSpeedSound(EntityStates.LunarWisp.SeekingBomb.spinDownSoundString, base.gameObject, 1.0f * this.attackSpeedStat);
 					Util.PlayAttackSpeedSound(EntityStates.LunarWisp.SeekingBomb.fireBombSoundString, base.gameObject, 1.0f * this.attackSpeedStat);
-					ChildLocator component3 = base.GetModelTransform().GetComponent<ChildLocator>();
-					Transform muzzleRB = component3.FindChild("MuzzleRB");
+					ChildLocator childLocator = base.GetModelTransform().GetComponent<ChildLocator>();
+					Transform muzzleRB = childLocator.FindChild("MuzzleRB");
 					bool crit = base.RollCrit();
 					if (base.isAuthority)
 					{
