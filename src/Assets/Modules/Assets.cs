@@ -68,56 +68,56 @@ namespace CalreTix.Modules {
 
             //Special
             lunarGolemSpecialProjectile = PrefabAPI.InstantiateClone(Addressables.LoadAssetAsync<GameObject>("RoR2/Base/LunarWisp/LunarWispTrackingBomb.prefab").WaitForCompletion(), "CalreTix/LunarWispBall");
-            float convertedNumber = MainPlugin.configSpecialDebuff.Value;
-            DamageType rebuffed;
+            float debuffID = MainPlugin.configSpecialDebuff.Value;
+            DamageType debuffType;
             float specialBigDamage = 0.5f;
 
-            if (convertedNumber == 0)
+            if (debuffID == 0)
             {
-                rebuffed = DamageType.Generic;
+                debuffType = DamageType.Generic;
             }
-            else if (convertedNumber == 1)
+            else if (debuffID == 1)
             {
-                rebuffed = DamageType.CrippleOnHit;
+                debuffType = DamageType.CrippleOnHit;
             }
-            else if (convertedNumber == 2)
+            else if (debuffID == 2)
             {
-                rebuffed = DamageType.ClayGoo;
+                debuffType = DamageType.ClayGoo;
             }
-            else if (convertedNumber == 3)
+            else if (debuffID == 3)
             {
-                rebuffed = DamageType.Nullify;
+                debuffType = DamageType.Nullify;
             }
-            else if (convertedNumber == 4)
+            else if (debuffID == 4)
             {
-                rebuffed = DamageType.WeakOnHit;
+                debuffType = DamageType.WeakOnHit;
             }
-            else if (convertedNumber == 5)
+            else if (debuffID == 5)
             {
-                rebuffed = DamageType.Shock5s;
+                debuffType = DamageType.Shock5s;
             }
-            else if (convertedNumber == 6)
+            else if (debuffID == 6)
             {
-                rebuffed = DamageType.ApplyMercExpose;
+                debuffType = DamageType.ApplyMercExpose;
             }
             else //-1
             {
-                rebuffed = DamageType.CrippleOnHit; //Default to cripple
+                debuffType = DamageType.CrippleOnHit; //Default to cripple
             }
-            lunarGolemSpecialProjectile.GetComponent<ProjectileDamage>().damageType = rebuffed | DamageType.Stun1s;
+            lunarGolemSpecialProjectile.GetComponent<ProjectileDamage>().damageType = debuffType | DamageType.Stun1s;
             lunarGolemSpecialProjectile.GetComponent<ProjectileImpactExplosion>().falloffModel = BlastAttack.FalloffModel.None;
             lunarGolemSpecialProjectile.GetComponent<ProjectileImpactExplosion>().blastRadius = 12f;
             lunarGolemSpecialProjectile.GetComponent<ProjectileImpactExplosion>().fireChildren = true;
             lunarGolemSpecialProjectile.GetComponent<ProjectileImpactExplosion>().childrenCount = 1;
             lunarGolemSpecialProjectile.GetComponent<ProjectileImpactExplosion>().childrenDamageCoefficient = specialBigDamage;
             lunarGolemSpecialProjectile.GetComponent<SphereCollider>().radius *= 0.5f;
-            lunarGolemSpecialProjectile.GetComponent<ProjectileSteerTowardTarget>().rotationSpeed = 00f;
+            lunarGolemSpecialProjectile.GetComponent<ProjectileSteerTowardTarget>().rotationSpeed = 0f;
             lunarGolemSpecialProjectile.GetComponent<ProjectileSimple>().desiredForwardSpeed = 90f;
             lunarGolemSpecialProjectile.GetComponent<ProjectileSimple>().enableVelocityOverLifetime = true;
             lunarGolemSpecialProjectile.GetComponent<ProjectileSimple>().velocityOverLifetime = AnimationCurve.Linear(0f, 1f, 0.5f, 0.1f);
 
             lunarGolemSpecialExplosion = PrefabAPI.InstantiateClone(Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Brother/BrotherFirePillar.prefab").WaitForCompletion(), "Prefabs/Custom/FirePillar");
-            lunarGolemSpecialExplosion.GetComponent<ProjectileDamage>().damageType = rebuffed | DamageType.SlowOnHit;
+            lunarGolemSpecialExplosion.GetComponent<ProjectileDamage>().damageType = debuffType | DamageType.SlowOnHit;
             lunarGolemSpecialExplosion.GetComponent<AlignToNormal>().maxDistance = 1000;
             lunarGolemSpecialExplosion.GetComponent<ProjectileDotZone>().lifetime = 10;
             lunarGolemSpecialExplosion.GetComponent<ProjectileDotZone>().forceVector = Vector3.zero;
